@@ -1,0 +1,13 @@
+namespace DJX81_Flash_win7 {
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    internal sealed partial class MySettings : global::System.Configuration.ApplicationSettingsBase {
+        
+        private static MySettings defaultInstance = ((MySettings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new MySettings())));
+        
+        public static MySettings Default {
+            get {
+                return defaultInstance;
+            }
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace DJX81_Flash_win7 {
+    using System;
+    using System.Windows.Forms;
+    
+    internal static class Program
+    {
+        [STAThread]
+        private static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.Run(new Form1());
+        }
+    }
+}
