@@ -173,8 +173,7 @@ namespace DJX81_Flash_win7 {
                 if (a)
                 {
                     txt.Text = Conversion.Hex(Conversions.ToLong(i));
-                    // If the send itself fails, the loop carries on to the next block and the
-                    // result stays true. Only a reply other than "PG\r\n" ends the loop.
+                    // A failed send, or a reply other than "PG\r\n", ends the loop with false.
                     a = sio.SioSendBinData(pData, ref pInBox, 1033, 4, 1000);
                     if (a)
                     {
@@ -191,6 +190,11 @@ namespace DJX81_Flash_win7 {
                             return_ = false;
                             break;
                         }
+                    }
+                    else
+                    {
+                        return_ = false;
+                        break;
                     }
                     // Adding 2 and then subtracting 1 gives a net step of one. The intermediate
                     // value can be one past the current count, which is why Maximum is set to the

@@ -89,13 +89,16 @@ namespace DJX81_Flash_win7.Tests {
         }
         
         [Fact]
-        public void FlashErase_FailsWhileTheBoardIsInCommandMode()
+        public void FlashEraseAndProgram_FailWhileTheBoardIsInCommandMode()
         {
             string port = Path.GetTempFileName();
             Process device = StartDevice(port, port + ".bin");
             try
             {
-                Assert.False(new RX610().FlashErase(0));
+                RX610 rx = new RX610();
+                Assert.True(rx.OpenBinFile(TwoBlockMot()));
+                Assert.False(rx.FlashErase(0));
+                Assert.False(rx.FlashProgram(0x80000, new TextBox(), new ProgressBar()));
             }
             finally
             {
