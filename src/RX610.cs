@@ -93,7 +93,6 @@ namespace DJX81_Flash_win7 {
         {
             long return_ = default(long);
             long i = default(long);
-            object iCs = default(object);
             long cnt = default(long);
             int k = default(int);
             cnt = 0;
@@ -101,10 +100,9 @@ namespace DJX81_Flash_win7 {
             {
                 for (k = 0; ((k <= 1023)); k = (k + 1))
                 {
-                    iCs = ((long)(intRom[Conversions.ToInteger((i + k))]));
                     // A 1 KB block counts as soon as it holds one byte other than FF. All-FF
                     // blocks match the erased state and are never sent.
-                    if ((((long)Conversions.ToDouble(iCs)) != 255))
+                    if ((intRom[Conversions.ToInteger((i + k))] != 255))
                     {
                         cnt = (cnt + 1);
                         break;
