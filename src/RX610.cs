@@ -170,7 +170,7 @@ namespace DJX81_Flash_win7 {
                 a = this.SetFlashWriteCommand(ref pData, i);
                 if (a)
                 {
-                    txt.Text = Conversion.Hex(Conversions.ToLong(i));
+                    txt.Text = Conversion.Hex(i);
                     // A failed send, or a reply other than "PG\r\n", ends the loop with false.
                     a = sio.SioSendBinData(pData, ref pInBox, 1033, 4, 1000);
                     if (a)
@@ -346,7 +346,7 @@ namespace DJX81_Flash_win7 {
         {
             bool return_ = default(bool);
             int i = default(int);
-            long w = default(int);
+            long w = default(long);
             int intCs = default(int);
             bool wkB = default(bool);
             string wkS = default(string);
@@ -358,7 +358,7 @@ namespace DJX81_Flash_win7 {
             // The device address is the image offset plus 0xFFF00000. Offset 0x40000 becomes
             // FFF40000, and its eight hex digits fill bytes 4 to 7 with the high byte first.
             w = (4293918720L + adr);
-            wkS = Conversion.Hex(Conversions.ToLong(w));
+            wkS = Conversion.Hex(w);
             buff[4] = Conversions.ToByte(Math.Round(Conversion.Val(("&H" 
                                 + (Strings.Mid(wkS, 1, 2) + "&")))));
             buff[5] = Conversions.ToByte(Math.Round(Conversion.Val(("&H" 
