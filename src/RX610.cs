@@ -75,7 +75,6 @@ namespace DJX81_Flash_win7 {
         
         public long GetCS(long adrStart, long adrEnd)
         {
-            long return_ = default(long);
             long i = default(long);
             long iSum = default(long);
             iSum = 0;
@@ -85,13 +84,11 @@ namespace DJX81_Flash_win7 {
                 // most 1024 × 255 = 261120.
                 iSum = (iSum + intRom[Conversions.ToInteger(i)]);
             }
-            return_ = iSum;
-            return return_;
+            return iSum;
         }
         
         public long GetWriteCount(long adrStart, long adrEnd)
         {
-            long return_ = default(long);
             long i = default(long);
             long cnt = default(long);
             int k = default(int);
@@ -109,8 +106,7 @@ namespace DJX81_Flash_win7 {
                     }
                 }
             }
-            return_ = cnt;
-            return return_;
+            return cnt;
         }
         
         public bool FlashConnect()
@@ -344,7 +340,6 @@ namespace DJX81_Flash_win7 {
         
         private bool SetFlashWriteCommand(ref byte[] buff, long adr)
         {
-            bool return_ = default(bool);
             int i = default(int);
             long w = default(long);
             int intCs = default(int);
@@ -388,8 +383,7 @@ namespace DJX81_Flash_win7 {
                 // byte 1032 is left holding whatever the previous block put there.
                 buff[1032] = ((byte)((intCs & 255)));
             }
-            return_ = wkB;
-            return return_;
+            return wkB;
         }
         
         private void SetFlashModeEndCommand(ref byte[] buff)
@@ -414,7 +408,6 @@ namespace DJX81_Flash_win7 {
         
         public bool OpenBinFile(string strFile)
         {
-            bool return_ = default(bool);
             Encoding getEncoding = Encoding.GetEncoding("shift_jis");
             string[] strLines = default(string[]);
             long lngCntL = default(long);
@@ -433,8 +426,7 @@ namespace DJX81_Flash_win7 {
                     // stored.
                     if ((wkI == 1))
                     {
-                        return_ = false;
-                        return return_;
+                        return false;
                     }
                 }
             }
@@ -442,13 +434,11 @@ namespace DJX81_Flash_win7 {
             {
                 ProjectData.SetProjectError(ex);
                 MessageBox.Show(Information.Err().Description, "ERROR");
-                return_ = false;
                 ProjectData.ClearProjectError();
-                return return_;
+                return false;
             }
             this.MOT_LOADED = true;
-            return_ = true;
-            return return_;
+            return true;
         }
         
         /// <summary>
@@ -457,7 +447,6 @@ namespace DJX81_Flash_win7 {
         /// </summary>
         public int SetMotData(string strLine)
         {
-            int return_ = default(int);
             string strHexVal = default(string);
             int intHexVal = default(int);
             int intMotKind = default(int);
@@ -525,7 +514,7 @@ namespace DJX81_Flash_win7 {
                 this.intRom[Conversions.ToInteger(lngAdr)] = Conversions.ToByte(intHexVal);
                 lngAdr = (lngAdr + 1);
             }
-            return return_;
+            return 0;
         }
     }
 }
