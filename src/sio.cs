@@ -18,7 +18,7 @@ namespace DJX81_Flash_win7 {
         
         public static string PortName = "COM1";
         
-        private static SerialPort port = new SerialPort("COM1", BAUD_RATE, Parity.None, DATA_BITS, StopBits.One);
+        private static SerialPort port = new SerialPort(PortName, BAUD_RATE, Parity.None, DATA_BITS, StopBits.One);
         
         private static void SioOpen()
         {
