@@ -7,7 +7,7 @@ $(PRELOAD): stubs/ptyserial.c
 	gcc -shared -fPIC -o $@ $< -ldl
 
 test: $(PRELOAD)
-	LD_PRELOAD=$(PRELOAD) xvfb-run -a dotnet test tests
+	LD_PRELOAD=$(PRELOAD) xvfb-run -a -s -noreset dotnet test tests
 
 run: $(PRELOAD)
 	dotnet build src
